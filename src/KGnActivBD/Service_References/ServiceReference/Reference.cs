@@ -17,6 +17,7 @@ namespace KGnActivBD.ServiceReference
         object AS_DataRequest(string ProviderName, object[] Data);
 
         [System.ServiceModel.OperationContract(Action = "http://kactus/IKGnActivWCF/AS_GetProviderNames", ReplyAction = "http://kactus/IKGnActivWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownType(typeof(object[]))]
         object AS_GetProviderNames();
 
         [System.ServiceModel.OperationContract(Action = "http://kactus/IKGnActivWCF/AS_GetParams", ReplyAction = "http://kactus/IKGnActivWCF/AS_GetParamsResponse")]

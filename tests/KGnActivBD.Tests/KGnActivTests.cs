@@ -49,6 +49,8 @@ namespace KGnActivBD.Tests
             Assert.Equal("ana", ((object[])login)[0]);
             Assert.Equal(1, activ.ProgramLogin(new object[] { "" }, out _, out string error));
             Assert.Equal("Usuario requerido", error);
+            servidor.Close();
+            Assert.Equal(1, activ.ProgramLogin(new object[] { "ana" }, out _, out error));
         }
 
         [Fact]

@@ -405,8 +405,7 @@ namespace KGnActivBD
             try
             {
                 Object[] _pDataIN = (Object[])pDataIN;
-                Int32 resultado = com.GenerarRMT(_pDataIN);
-                return resultado;
+                return com.GenerarRMT(_pDataIN);
             }
             catch (FaultException exf)
             {
